@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Security.Principal;
-using talnenia.Resource;
 using talnenia.Common;
 
 namespace talnenia.Controller

@@ -19,7 +19,8 @@ using talnenia.Common;
 using talnenia.Controller.SQLite;
 using talnenia.EntitlementDefinitions;
 using talnenia.EntitlementDefinitions.Entitlements;
-using Microsoft.Practices.Prism.Logging;
+using Category = talnenia.Controller.LogCategory;
+using Priority = talnenia.Controller.LogPriority;
 using Newtonsoft.Json;
 using ResourceUtil = talnenia.Resources.ResourceUtil;
 

@@ -8,7 +8,6 @@ using talnenia.Common;
 using System.Security;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using talnenia.talneniaResources;
 using talnenia.Controller.SQLite;
 
 namespace talnenia.Controller
