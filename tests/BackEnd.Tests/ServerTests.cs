@@ -18,11 +18,12 @@ namespace talnenia.Tests
     /// </summary>
     public class ServerTests : TestBase, IDisposable
     {
-        readonly string m_Folder = Path.Combine(TalneniaFolderPaths.AppDataFolder, "server-" + Guid.NewGuid());
+        readonly string m_Folder;
         readonly BackendServer m_Server;
 
         public ServerTests()
         {
+            m_Folder = Path.Combine(TalneniaFolderPaths.AppDataFolder, "server-" + Guid.NewGuid());
             Directory.CreateDirectory(m_Folder);
             File.WriteAllText(Path.Combine(m_Folder, "hints.html"), "<p>Empty the recycle bin weekly.</p>");
             File.WriteAllText(Path.Combine(m_Folder, "toaster.xml"), "<Toaster>Scan done</Toaster>");
