@@ -12,16 +12,6 @@ namespace talnenia.Tests
 {
     public class JobTests : TestBase
     {
-        static string Setting(string name)
-        {
-            return UserDBController.Instance.SelectValue(ControllerTables.UserSettingsTable, name);
-        }
-
-        static void Store(string name, string value)
-        {
-            UserDBController.Instance.InsertValue(ControllerTables.UserSettingsTable, name, value, true);
-        }
-
         [Fact]
         public void LogWritesTheMessageToActiveBridgeLog()
         {

@@ -59,9 +59,9 @@ namespace talnenia.Tests
         [Fact]
         public void BugReportCarriesTheExceptionAndTheStoredProductInfo()
         {
-            UserDBController.Instance.InsertValue(ControllerTables.UserSettingsTable, ControllerConstants.SerialNumber, "SN-42", true);
-            UserDBController.Instance.InsertValue(ControllerTables.UserSettingsTable, ControllerConstants.EmailAddress, "crash@example.com", true);
-            UserDBController.Instance.InsertValue(ControllerTables.UserSettingsTable, ControllerConstants.MACAddress, "mac-hash", true);
+            Store(ControllerConstants.SerialNumber, "SN-42");
+            Store(ControllerConstants.EmailAddress, "crash@example.com");
+            Store(ControllerConstants.MACAddress, "mac-hash");
             EntitlementController.Clerk.EntitlementResponse.ProductId = 77;
             try
             {

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using talnenia.Common;
+using talnenia.Controller;
+using talnenia.Controller.SQLite;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -15,6 +17,16 @@ namespace talnenia.Tests
         static TestBase()
         {
             TalneniaFolderPaths.AppDataFolder = Path.Combine(Path.GetTempPath(), "backend-tests-" + Guid.NewGuid());
+        }
+
+        protected static string Setting(string name)
+        {
+            return UserDBController.Instance.SelectValue(ControllerTables.UserSettingsTable, name);
+        }
+
+        protected static void Store(string name, string value)
+        {
+            UserDBController.Instance.InsertValue(ControllerTables.UserSettingsTable, name, value, true);
         }
     }
 }
