@@ -110,6 +110,7 @@ namespace talnenia.Controller
             try
             {
                 machineHash.Append(GetNetworkMACAddress());
+                if (machineHash.Length == 0) machineHash.Append(GetWMIMACAddress());
             }
             catch (Exception ex)
             {
@@ -176,34 +177,36 @@ namespace talnenia.Controller
         {
             lock(LockObject)
             {
-                var requestCompletedEvent = new EventWaitHandle(false, EventResetMode.ManualReset,
-                   ControllerConstants.CrossProcessEventName);
-                var response = "";
-                if (AppDomain.CurrentDomain.FriendlyName.Equals(TalneniaFolderPaths.SystemMechanicExecutableName, StringComparison.OrdinalIgnoreCase))
+                using (var requestCompletedEvent = new EventWaitHandle(false, EventResetMode.ManualReset,
+                   ControllerConstants.CrossProcessEventName))
                 {
-                    var requestParam = new WebRequestParam {ContentType = contentType, Data = data, Url = url};
-                    var jsonString = JsonConvert.SerializeObject(requestParam);
-                    UserDBController.Instance.InsertValue(ControllerTables.HomePageTable, UserDataTableColumns.PostUrlRequest, jsonString, true);
-                    Controller.Instance.StartSmartInstaller(ControllerConstants.PostUrlRequest);
-                    // This returns after 180000 ms (3 minutes) even without a signal. Whatever is
-                    // in the response column is then read.
-                    requestCompletedEvent.WaitOne(180000); 
-                    // The event is manual-reset and stays signalled, so it is reset before the
-                    // next request waits on it.
-                    requestCompletedEvent.Reset();
-                    UserDBController.Instance.PrepareHomePage();
-                    response = UserDBController.Instance.SelectValue(ControllerTables.HomePageTable, UserDataTableColumns.PostUrlResponse);
-                    // Both columns are cleared so the next call never reads this request or
-                    // response.
-                    UserDBController.Instance.InsertValue(ControllerTables.HomePageTable, UserDataTableColumns.PostUrlRequest, "", true);
-                    UserDBController.Instance.InsertValue(ControllerTables.HomePageTable, UserDataTableColumns.PostUrlResponse, "", true);
+                    var response = "";
+                    if (AppDomain.CurrentDomain.FriendlyName.Equals(TalneniaFolderPaths.SystemMechanicExecutableName, StringComparison.OrdinalIgnoreCase))
+                    {
+                        var requestParam = new WebRequestParam {ContentType = contentType, Data = data, Url = url};
+                        var jsonString = JsonConvert.SerializeObject(requestParam);
+                        UserDBController.Instance.InsertValue(ControllerTables.HomePageTable, UserDataTableColumns.PostUrlRequest, jsonString, true);
+                        Controller.Instance.StartSmartInstaller(ControllerConstants.PostUrlRequest);
+                        // This returns after 180000 ms (3 minutes) even without a signal. Whatever is
+                        // in the response column is then read.
+                        requestCompletedEvent.WaitOne(180000); 
+                        // The event is manual-reset and stays signalled, so it is reset before the
+                        // next request waits on it.
+                        requestCompletedEvent.Reset();
+                        UserDBController.Instance.PrepareHomePage();
+                        response = UserDBController.Instance.SelectValue(ControllerTables.HomePageTable, UserDataTableColumns.PostUrlResponse);
+                        // Both columns are cleared so the next call never reads this request or
+                        // response.
+                        UserDBController.Instance.InsertValue(ControllerTables.HomePageTable, UserDataTableColumns.PostUrlRequest, "", true);
+                        UserDBController.Instance.InsertValue(ControllerTables.HomePageTable, UserDataTableColumns.PostUrlResponse, "", true);
+                    }
+                    else
+                    {
+                        Controller.Log(GetCurrentMethodName() + " posting a local request : " + url, Category.Exception, Priority.Low);
+                        response = PostRequest(url, data, contentType);
+                    }
+                    return response;
                 }
-                else
-                {
-                    Controller.Log(GetCurrentMethodName() + " posting a local request : " + url, Category.Exception, Priority.Low);
-                    response = PostRequest(url, data, contentType);
-                }
-                return response;
             }
         }
         public static string PostRequest(string url, string data, string contentType)
@@ -714,7 +717,7 @@ namespace talnenia.Controller
             int returnValue = 0;
             try
             {
-                var process = Process.Start(new ProcessStartInfo(executable)
+                using (var process = Process.Start(new ProcessStartInfo(executable)
                 { Arguments = arguments,
                     CreateNoWindow = true,
                     UseShellExecute = false,
@@ -722,16 +725,18 @@ namespace talnenia.Controller
                     RedirectStandardOutput = false,
                     WindowStyle = ProcessWindowStyle.Hidden,
                     Verb = "runas"
-                });
-                if (isWaitForExit)
+                }))
                 {
-                    process.WaitForExit(300000);  // Waits for the host to exit but only for 5 minutes
-                    returnValue = process.ExitCode;
-                    if (returnValue > 0) Controller.Log(GetCurrentMethodName() + ": " + executable + ", args: " + arguments + ", ErrorCode: " + returnValue, Category.Info, Priority.Low);
-                }
-                else
-                {
-                    returnValue = 0;
+                    if (isWaitForExit)
+                    {
+                        process.WaitForExit(300000);  // Waits for the host to exit but only for 5 minutes
+                        returnValue = process.ExitCode;
+                        if (returnValue > 0) Controller.Log(GetCurrentMethodName() + ": " + executable + ", args: " + arguments + ", ErrorCode: " + returnValue, Category.Info, Priority.Low);
+                    }
+                    else
+                    {
+                        returnValue = 0;
+                    }
                 }
 
             }

@@ -69,8 +69,8 @@ namespace talnenia.Controller
                 string installationID = string.Empty;
                 
                 // The serial number is preferred; the registration token is used only when no
-                // serial is stored. A database failure here leaves both keys empty rather than
-                // aborting the report.
+                // serial is stored. A database failure here leaves both keys and the email empty
+                // rather than aborting the report.
                 try
                 {
                     activationKey = UserDBController.Instance.SelectValue(ControllerTables.UserSettingsTable, ControllerConstants.SerialNumber);
@@ -79,6 +79,7 @@ namespace talnenia.Controller
                         activationKey = UserDBController.Instance.SelectValue(ControllerTables.UserSettingsTable, ControllerConstants.RegistrationToken);
                     }
                     installationID = UserDBController.Instance.SelectValue(ControllerTables.UserSettingsTable, ControllerConstants.MACAddress);
+                    productInfo.UserEmail = UserDBController.Instance.SelectValue(ControllerTables.UserSettingsTable, ControllerConstants.EmailAddress);
                 }
                 catch { }
 
@@ -90,8 +91,6 @@ namespace talnenia.Controller
                 productInfo.ProductCode = EntitlementController.Clerk.EntitlementResponse.ProductId.ToString();
                 productInfo.LicenseModel = (int)LicenseModel.Unknown;
                 productInfo.LicenseState = (int)LicenseState.unknown;
-
-                productInfo.UserEmail = UserDBController.Instance.SelectValue(ControllerTables.UserSettingsTable, ControllerConstants.EmailAddress);
 
                 // Only the product block, with key, email and installation id, is encrypted. The
                 // header and stack are serialized as plain JSON.
@@ -138,13 +137,17 @@ namespace talnenia.Controller
 
             try
             {
-                object value =
-                    (from x in new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem").Get().OfType<ManagementObject>()
-                     select x.GetPropertyValue("Caption")).FirstOrDefault();
-
-                if (value != null)
+                using (var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem"))
+                using (var results = searcher.Get())
                 {
-                    name = value.ToString(); 
+                    object value =
+                        (from x in results.OfType<ManagementObject>()
+                         select x.GetPropertyValue("Caption")).FirstOrDefault();
+
+                    if (value != null)
+                    {
+                        name = value.ToString(); 
+                    }
                 }
             }
             catch { }
@@ -164,9 +167,11 @@ namespace talnenia.Controller
         {
             try
             {
-                RegistryKey rk = Registry.LocalMachine.OpenSubKey(path);
-                if (rk == null) return "";
-                return (string)rk.GetValue(key);
+                using (RegistryKey rk = Registry.LocalMachine.OpenSubKey(path))
+                {
+                    if (rk == null) return "";
+                    return (string)rk.GetValue(key);
+                }
             }
             catch
             {
