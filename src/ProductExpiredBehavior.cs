@@ -33,8 +33,8 @@ namespace talnenia.Controller
             /// </summary>
             public static void SetSSTrayRTPEvent()
             {
-                EventWaitHandle CLRConfiguratorSetRTPEvent = new EventWaitHandle(false, EventResetMode.ManualReset, ControllerConstants.SSTrayRTPEvent);
-                CLRConfiguratorSetRTPEvent.Set();
+                EventWaitHandle trayRTPEvent = new EventWaitHandle(false, EventResetMode.ManualReset, ControllerConstants.SSTrayRTPEvent);
+                trayRTPEvent.Set();
             }
         }
     }

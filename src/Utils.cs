@@ -47,8 +47,8 @@ namespace talnenia.Controller
             string result = string.Empty;
             try
             {
-                var mngtScope = new ManagementObjectSearcher("SELECT * FROM Win32_NetworkAdapterConfiguration where IPEnabled=true");
-                result = mngtScope.Get().Cast<ManagementObject>()
+                var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_NetworkAdapterConfiguration where IPEnabled=true");
+                result = searcher.Get().Cast<ManagementObject>()
                    .OrderBy(o => o["IPConnectionMetric"])
                    .Select(o => o["MACAddress"].ToString())
                    .FirstOrDefault();
@@ -81,8 +81,8 @@ namespace talnenia.Controller
             var machineHash = new StringBuilder();
             try
             {
-                var mngtScope = new ManagementObjectSearcher("SELECT * FROM Win32_BIOS");
-                foreach (ManagementObject mObj in mngtScope.Get())
+                var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_BIOS");
+                foreach (ManagementObject mObj in searcher.Get())
                 {
                     var value = mObj["Manufacturer"];
                     machineHash.Append(Convert.ToString(value));
@@ -157,10 +157,8 @@ namespace talnenia.Controller
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetCurrentMethodName()
         {
-            var st = new StackTrace();
-            var sf = st.GetFrame(1);
-            var currentMethodName = sf.GetMethod();
-            return currentMethodName.DeclaringType + "." + currentMethodName.Name;
+            var method = new StackTrace().GetFrame(1).GetMethod();
+            return method.DeclaringType + "." + method.Name;
         }
         #endregion
 
