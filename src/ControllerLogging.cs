@@ -30,7 +30,6 @@ namespace talnenia.Controller
         public void Log(string message, LogCategory category, LogPriority priority)
         {
             CommonUtil.Log(message, "", "ActiveBridge.log");
-            return;
         }
 
     }

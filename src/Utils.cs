@@ -296,10 +296,9 @@ namespace talnenia.Controller
             Stream writer = null;
             try
             {
-                Byte[] buffer = null;
                 // ASCII encoding turns any non-ASCII character into '?'. ContentLength is the
                 // encoded byte count, not the string length.
-                buffer = System.Text.Encoding.ASCII.GetBytes(data);
+                var buffer = Encoding.ASCII.GetBytes(data);
                 request.ContentLength = buffer.Length;
 
                 writer = request.GetRequestStream();
@@ -528,8 +527,7 @@ namespace talnenia.Controller
 
         public static string EncryptString(string requestStr)
         {
-            var encryptStr = LockBoxFactory.EncryptStringToString(requestStr, "ENCRYPTION_KEY_PLACEHOLDER");
-            return encryptStr;
+            return LockBoxFactory.EncryptStringToString(requestStr, "ENCRYPTION_KEY_PLACEHOLDER");
         }
 
         public static string GetCurrentProductVersion()
@@ -731,18 +729,12 @@ namespace talnenia.Controller
                         returnValue = process.ExitCode;
                         if (returnValue > 0) Controller.Log(GetCurrentMethodName() + ": " + executable + ", args: " + arguments + ", ErrorCode: " + returnValue, Category.Info, Priority.Low);
                     }
-                    else
-                    {
-                        returnValue = 0;
-                    }
                 }
 
             }
             catch(Exception ex)
             {
-                String msg = GetCurrentMethodName();
-                msg += ": " + executable + ", args: " + arguments;
-                Controller.Log(msg, ex, Category.Exception, Priority.None, true);
+                Controller.Log(GetCurrentMethodName() + ": " + executable + ", args: " + arguments, ex, Category.Exception, Priority.None, true);
             }
             return returnValue;
         }
