@@ -37,16 +37,18 @@ namespace talnenia.Tests
         [Fact]
         public void HideToolStoresMarkerExpiryOrNothing()
         {
-            Utils.HideTool(30, 1001, false);
-            Assert.Equal("DontShowToolAgain", Setting(UserDataTableColumns.HideToolExpiryDate + "_30"));
-            Utils.HideTool(30, 24, false);
-            var expiry = new DateTime(long.Parse(Setting(UserDataTableColumns.HideToolExpiryDate + "_30")));
+            var internetCleaner = (int)ControllerToolEnum.InternetCleanerToolID;
+            var regCleaner = (int)ControllerToolEnum.RegCleanerToolID;
+            Utils.HideTool(internetCleaner, 1001, false);
+            Assert.Equal("DontShowToolAgain", Setting(UserDataTableColumns.HideToolExpiryDate + "_" + internetCleaner));
+            Utils.HideTool(internetCleaner, 24, false);
+            var expiry = new DateTime(long.Parse(Setting(UserDataTableColumns.HideToolExpiryDate + "_" + internetCleaner)));
             Assert.InRange(expiry, DateTime.Now.AddHours(23.9), DateTime.Now.AddHours(24.1));
-            Utils.HideTool(30, 0, false);
-            Assert.Equal("", Setting(UserDataTableColumns.HideToolExpiryDate + "_30"));
-            Utils.HideTool(60, 1001, true);
-            Assert.Equal("DontShowToolAgain", Setting(UserDataTableColumns.CreditHideToolExpiryDate + "_60"));
-            Assert.Equal("", Setting(UserDataTableColumns.HideToolExpiryDate + "_60"));
+            Utils.HideTool(internetCleaner, 0, false);
+            Assert.Equal("", Setting(UserDataTableColumns.HideToolExpiryDate + "_" + internetCleaner));
+            Utils.HideTool(regCleaner, 1001, true);
+            Assert.Equal("DontShowToolAgain", Setting(UserDataTableColumns.CreditHideToolExpiryDate + "_" + regCleaner));
+            Assert.Equal("", Setting(UserDataTableColumns.HideToolExpiryDate + "_" + regCleaner));
         }
 
         [Fact]
