@@ -7,7 +7,7 @@ using talnenia.Controller.SQLite;
 namespace talnenia.Example
 {
     /// <summary>
-    /// Does the host program's part: runs the library's jobs in turn and prints what each gives.
+    /// Does the host program's part: runs the library's calls in turn and prints what each gives.
     /// </summary>
     public static class Program
     {

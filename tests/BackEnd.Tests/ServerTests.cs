@@ -14,7 +14,7 @@ using Xunit;
 namespace talnenia.Tests
 {
     /// <summary>
-    /// Runs the library's web jobs against the stand-in server on a free local port.
+    /// Runs the library's web calls against the stand-in server on a free local port.
     /// </summary>
     public class ServerTests : TestBase, IDisposable
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace talnenia.Tests
 {
-    public class JobTests : TestBase
+    public class ControllerTests : TestBase
     {
         [Fact]
         public void LogWritesTheMessageToActiveBridgeLog()
