@@ -53,7 +53,7 @@ namespace talnenia.Stubs
 
         public void Stop()
         {
-            m_Listener.Close();
+            m_Listener.Stop();
         }
 
         void Serve(HttpListenerContext context)
